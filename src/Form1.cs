@@ -330,6 +330,8 @@ namespace WindowsFormsApplication1
             else if(tem_h264[0] == 0x00 && tem_h264[1] == 0x00 && tem_h264[2] == 0x00 && tem_h264[3] == 0x01)
             {
                 fs.Seek(-4, SeekOrigin.Current);
+                musicBar1.MaxValue = 1;
+                total_frames_flag = 0;
                 Thread getallframes = new Thread(gettotal_frames);
                 getallframes.IsBackground = true;
                 getallframes.Start();
@@ -346,13 +348,11 @@ namespace WindowsFormsApplication1
         {
             int k = 0;
             byte[] y = new byte[fs.Length / 10];
-            musicBar1.MaxValue = 1;
             BinaryReader br = new BinaryReader(fs);
             Int64 X264_Decoder_Handle = sdk_ffmpeg.X264Decoder_Init();
             int nWidth = 0;
             int nHeight = 0;
             Int32 all_frames = 0;
-            total_frames_flag = 0;
             label8.Text = "-1";
             label5.Text = "0:0:0/0:0:0";
             // 开始播放
@@ -683,10 +683,6 @@ namespace WindowsFormsApplication1
             }
             else
             {
-                Thread getallframes = new Thread(gettotal_frames);
-                getallframes.IsBackground = true;
-                getallframes.Start();
-                
                 ulong total_time = (st_file_header.m_end_timestp - st_file_header.m_start_timestp);
                 total_time = total_time / 1000;
                 int sec_m = (int)(total_time % 60);
@@ -704,6 +700,9 @@ namespace WindowsFormsApplication1
                 total_frames = 0;
                 total_frames_flag = 0;
                 musicBar1.MaxValue = 1;
+                Thread getallframes = new Thread(gettotal_frames);
+                getallframes.IsBackground = true;
+                getallframes.Start();
                 int length = Marshal.SizeOf(typeof(sdk_ffmpeg.st_fsav_av_map_sector));
                 while (fs.Position < fs.Length - av_all_size)
                 {
@@ -977,12 +976,12 @@ namespace WindowsFormsApplication1
                     IntPtr up = Marshal.AllocHGlobal(nWidth * nHeight * 3 / 2);
                     IntPtr temp_s = up;
                     Marshal.Copy(tempY, 0, up, nWidth * nHeight);
-                    int temp = (int)(IntPtr)up;
+                    long temp = (long)(IntPtr)up;
                     temp += nWidth * nHeight;
                     up = (IntPtr)temp;
 
                     Marshal.Copy(tempU, 0, up, nWidth * nHeight / 4);
-                    temp = (int)(IntPtr)up;
+                    temp = (long)(IntPtr)up;
                     temp += nWidth * nHeight / 4;
                     up = (IntPtr)temp;
                     Marshal.Copy(tempV, 0, up, nWidth * nHeight / 4);
@@ -1007,6 +1006,8 @@ namespace WindowsFormsApplication1
                     {
                         #region 反射贴图
 
+                        //libgdiplus 6.1 在 Graphics.FromImage 之后复制 24 位位图会崩溃，先取 HBITMAP
+                        IntPtr Bmp1 = btmp.GetHbitmap();
                         Graphics graphics = Graphics.FromImage(btmp);
                         Graphics g = pictureBox1.CreateGraphics();
                         IntPtr dc1 = g.GetHdc();
@@ -1015,7 +1016,6 @@ namespace WindowsFormsApplication1
 
                         IntPtr dc = graphics.GetHdc();
                         IntPtr TempDC1 = NativeMethods.CreateCompatibleDC(dc);
-                        IntPtr Bmp1 = btmp.GetHbitmap();
                         IntPtr oldBmp = NativeMethods.SelectObject(TempDC1, Bmp1);
                         sdk_ffmpeg.SetStretchBltMode(dc1, (int)EnumStretchMode.STRETCH_HALFTONE);
                         NativeMethods.StretchBlt(dc1, 0, 0, pictureBox1.Width, pictureBox1.Height, TempDC1, 0, 0, btmp.Width, btmp.Height, 0xCC0020);
@@ -1064,7 +1064,7 @@ namespace WindowsFormsApplication1
                 if (pX264_Decoder_Handle.avpkt.data != IntPtr.Zero)
                 {
                     pX264_Decoder_Handle.avpkt.size -= (uint)pX264_Decoder_Handle.comsumedSize;
-                    int temp = (int)(IntPtr)pX264_Decoder_Handle.avpkt.data;
+                    long temp = (long)(IntPtr)pX264_Decoder_Handle.avpkt.data;
                     temp += pX264_Decoder_Handle.comsumedSize;
                     pX264_Decoder_Handle.avpkt.data = (IntPtr)temp;
                 }

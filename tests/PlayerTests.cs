@@ -1,0 +1,404 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using WindowsFormsApplication1;
+using Xunit;
+
+namespace PlayerTests
+{
+    public class PlayerTests
+    {
+        static bool Showing(Image image, string resource) => Player.ColourOf(image) == Player.ResourceColour(resource);
+
+        [Fact]
+        public void J1_StartShowsTheIdleWindow()
+        {
+            using (var p = new Player())
+            {
+                Assert.Equal(FormBorderStyle.None, p.Form.FormBorderStyle);
+                Assert.Equal(new[] { "文件", "播放", "帮助" }, p.Get<MenuStrip>("menuStrip1").Items.Cast<ToolStripItem>().Select(i => i.Text));
+                Assert.Equal(Color.Black, p.Video.BackColor);
+                Assert.True(p.Label("label4").Visible && Showing(p.Label("label4").Image, "bigplay1"));
+                Assert.True(Showing(p.Label("label3").Image, "slow") && Showing(p.Label("label6").Image, "playon") && Showing(p.Label("label5_5").Image, "fast"));
+                Assert.Equal(p.Video.Bottom, p.Bar.Top);
+                Assert.Equal("0:0:0/0:0:0", p.Label("label5").Text);
+                Assert.Equal("0/0", p.Counter);
+            }
+        }
+
+        [Fact]
+        public void J2_OpenByMenuListsH264AndPlaysTheChosenFile()
+        {
+            using (var p = new Player())
+            {
+                string filter = null;
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && All(f).OfType<ComboBox>().Any());
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    var boxes = All(dialog).OfType<ComboBox>().ToList();
+                    filter = string.Join("|", boxes.SelectMany(b => b.Items.Cast<object>()).Select(o => o.ToString()));
+                    boxes.First(b => b.DropDownStyle != ComboBoxStyle.DropDownList).Text = Player.Clip;
+                    All(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                };
+                timer.Start();
+                p.Menu("打开文件");
+                Assert.Contains("*.h264", filter);
+                Assert.True(Player.WaitFor(() => p.Played > 0));
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        [Fact]
+        public void J3_DroppingOnTheWindowPlaysTheFile()
+        {
+            using (var p = new Player())
+            {
+                p.Drop(p.Form, Player.Clip);
+                Assert.True(Player.WaitFor(() => p.Played > 0));
+            }
+        }
+
+        [Fact]
+        public void J4_PlainStreamIsDecodedDrawnCountedAndEndsIdle()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Player.Clip);
+                Assert.True(Player.WaitFor(() => p.Played >= 10));
+                Assert.Equal(Player.ClipFrames, p.Bar.MaxValue);
+                Assert.EndsWith("/" + Player.ClipFrames, p.Counter);
+                Assert.True(p.Bar.Value > 0);
+                Color frame = p.Screen(p.Video, p.Video.Width / 2, p.Video.Height / 4);
+                Assert.NotEqual(Color.Black.ToArgb(), frame.ToArgb());
+                int last = 0;
+                Assert.True(Player.WaitFor(() => { if (p.Playing) last = Math.Max(last, p.Played); return !p.Playing; }));
+                Assert.True(last >= Player.ClipFrames - 3, "counter reached " + last);
+                Player.Pump(100);
+                Assert.Equal("0/0", p.Counter);
+                Assert.Equal(0, p.Bar.Value);
+                Assert.True(p.Label("label4").Visible);
+            }
+        }
+
+        [Fact]
+        public void J5_ClosedRecordingPlaysByItsMapWithTheRecordingsTime()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Recording.Write("closed.h264", true));
+                Assert.Equal(Recording.Records, p.Bar.MaxValue);
+                Assert.True(Player.WaitFor(() => p.Label("label5").Text == "0:0:1/0:0:4"));
+                Assert.True(p.Bar.Value > 0);
+                Assert.True(p.WaitForEnd());
+                Assert.Equal("0:0:0/0:0:0", p.Label("label5").Text);
+            }
+        }
+
+        [Fact]
+        public void J6_UnclosedRecordingPlaysRecordByRecord()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Recording.Write("open.h264", false));
+                Assert.True(Player.WaitFor(() => p.Label("label5").Text == "0:0:2/0:0:4"));
+                Assert.EndsWith("/" + Player.ClipFrames, p.Counter);
+                Assert.True(p.WaitForEnd());
+            }
+        }
+
+        [Fact]
+        public void J7_OtherFormatShowsTheMessageAndPlaysNothing()
+        {
+            string path = Path.GetFullPath("wrong.h264");
+            File.WriteAllBytes(path, new byte[] { 0x47, 0x40, 0, 0x10, 1, 2, 3, 4, 5, 6, 7, 8 });
+            using (var p = new Player())
+            {
+                p.Drop(p.Video, path);
+                Form box = null;
+                Assert.True(Player.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != p.Form)) != null, 5000));
+                Assert.Contains("文件格式错误！！！", Texts(box));
+                Assert.Equal("0/0", p.Counter);
+                box.Invoke(new MethodInvoker(box.Close));
+                Assert.True(p.WaitForEnd(5000));
+            }
+        }
+
+        static string Texts(Control c) =>
+            c.Text + string.Concat(c.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(c))) + string.Concat(All(c).Select(x => x.Text));
+
+        [Fact]
+        public void J8_PauseAndResumeByButtonSpaceVideoClickAndMenu()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Player.Clip);
+                p.Click("label6");
+                Assert.True(p.Paused && Showing(p.Label("label6").Image, "playon"));
+                int at = p.Played;
+                Player.Pump(400);
+                Assert.Equal(at, p.Played);
+                p.Key(Keys.Space);
+                Assert.True(!p.Paused && Showing(p.Label("label6").Image, "pauseon"));
+                Assert.True(Player.WaitFor(() => p.Played > at));
+                p.Menu("暂停");
+                Assert.True(p.Paused);
+                Player.Raise(p.Video, "OnClick", EventArgs.Empty);
+                Assert.True(Player.WaitFor(() => !p.Paused, 1000));
+            }
+        }
+
+        // Normal pacing is 50 ms a frame: the clip's 40 frames take at least 1950 ms.
+        static long PlayTime(Action<Player> speed)
+        {
+            using (var p = new Player())
+            {
+                speed(p);
+                var watch = Stopwatch.StartNew();
+                p.Drop(p.Video, Player.Clip);
+                Assert.True(p.WaitForEnd());
+                return watch.ElapsedMilliseconds;
+            }
+        }
+
+        [Fact]
+        public void J9_FastPlaysWithoutPacing()
+        {
+            long fast = PlayTime(p =>
+            {
+                p.Click("label5_5");
+                Assert.True(Showing(p.Label("label5_5").Image, "faston"));
+            });
+            Assert.True(fast < 1900, "fast took " + fast);
+            using (var p = new Player())
+            {
+                p.Menu("快进");
+                p.Menu("快进");
+                Assert.True(Showing(p.Label("label5_5").Image, "fast"));
+            }
+        }
+
+        [Fact]
+        public void J10_SlowStretchesThePacing()
+        {
+            long slow = PlayTime(p =>
+            {
+                p.Menu("慢放");
+                Assert.True(Showing(p.Label("label3").Image, "slowon"));
+            });
+            Assert.True(slow > 3800, "slow took " + slow);
+            using (var p = new Player())
+            {
+                p.Menu("快进");
+                p.Click("label3");
+                Assert.True(Showing(p.Label("label5_5").Image, "fast") && Showing(p.Label("label3").Image, "slowon"));
+                p.Click("label3");
+                Assert.True(Showing(p.Label("label3").Image, "slow"));
+            }
+        }
+
+        static void SeekJumpsToTheNextIFrame(string path, int total)
+        {
+            using (var p = new Player())
+            {
+                p.Play(path);
+                Assert.True(Player.WaitFor(() => p.Counter.EndsWith("/" + total)));
+                Assert.True(p.Played < 10);
+                p.Seek(0.52);
+                Assert.True(Player.WaitFor(() => p.Played >= 21 && p.Played < 35, 2000), p.Counter);
+                Assert.True(p.Bar.Value >= 21);
+            }
+        }
+
+        [Fact]
+        public void J11_SeekInAPlainStream() => SeekJumpsToTheNextIFrame(Player.Clip, Player.ClipFrames);
+
+        [Fact]
+        public void J11_SeekInAClosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-closed.h264", true), Recording.Records);
+
+        [Fact]
+        public void J11_SeekInAnUnclosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-open.h264", false), Player.ClipFrames);
+
+        [Fact]
+        public void J12_RightArrowStepsWhilePaused()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Player.Clip);
+                p.Click("label6");
+                int at = p.Played;
+                for (int i = 0; i < 3; i++)
+                    p.Key(Keys.Right);
+                Assert.True(p.Paused);
+                Assert.True(p.Played > at);
+                int stepped = p.Played;
+                Player.Pump(300);
+                Assert.Equal(stepped, p.Played);
+            }
+        }
+
+        [Fact]
+        public void J13_DoubleClickTogglesFullScreen()
+        {
+            using (var p = new Player())
+            {
+                p.Play(Player.Clip);
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(DockStyle.Fill, p.Video.Dock);
+                Assert.True(Player.WaitFor(() => p.Form.Size == Screen.PrimaryScreen.WorkingArea.Size, 2000), "full screen");
+                Assert.True(p.Form.Controls.GetChildIndex(p.Bar) < p.Form.Controls.GetChildIndex(p.Video));
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(DockStyle.None, p.Video.Dock);
+                Assert.Equal(1, Form1.screen_flag);
+            }
+        }
+
+        [Fact]
+        public void J14_CloseFileResetsAndPaintsTheBackground()
+        {
+            string log = Path.Combine(Directory.GetCurrentDirectory(), "ErrorDialog.txt");
+            File.Delete(log);
+            using (var p = new Player())
+            {
+                p.Play(Player.Clip);
+                Assert.True(Player.WaitFor(() => p.Played > 3));
+                p.Menu("关闭文件");
+                Assert.True(p.WaitForEnd(2000));
+                Assert.Equal("0/0", p.Counter);
+                Assert.Equal("0:0:0/0:0:0", p.Label("label5").Text);
+                Assert.Equal(0, p.Bar.Value);
+                Assert.True(p.Label("label4").Visible);
+                Assert.Equal(Player.ResourceColour("background"), p.Screen(p.Video, 10, 10).ToArgb());
+            }
+            // Abort lands where it lands: Form1's catch blocks log a ThreadAbortException, nothing else may be there
+            string logged = File.Exists(log) ? File.ReadAllText(log) : "";
+            Assert.True(Regex.Matches(logged, "【异常类型】").Count == Regex.Matches(logged, "【异常类型】：ThreadAbortException").Count, logged);
+        }
+
+        [Fact]
+        public void J15_AboutOpensTheAboutWindow()
+        {
+            using (var p = new Player())
+            {
+                p.Menu("关于");
+                var about = Application.OpenForms.OfType<About>().Single();
+                Assert.Contains("时刻播放器 V2.0", Texts(about));
+                about.Close();
+            }
+        }
+
+        [Fact]
+        public void J16_WindowBoxesHoverAndDrag()
+        {
+            using (var p = new Player())
+            {
+                var move = new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0);
+                Player.Raise(p.Label("closeBox"), "OnMouseMove", move);
+                Assert.True(Showing(p.Label("closeBox").Image, "close_press"));
+                Player.Raise(p.Label("closeBox"), "OnMouseLeave", EventArgs.Empty);
+                Assert.True(Showing(p.Label("closeBox").Image, "close_normal"));
+                Player.Raise(p.Label("maxBox"), "OnMouseMove", move);
+                Assert.True(Showing(p.Label("maxBox").Image, "max_highlight"));
+
+
+                Cursor.Position = new Point(300, 20);
+                Player.Raise(p.Form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 300 - p.Form.Left, 20 - p.Form.Top, 0));
+                Cursor.Position = new Point(340, 70);
+                Player.Pump(100);
+                Player.Raise(p.Form, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));
+                Player.Raise(p.Form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                Assert.True(Player.WaitFor(() => Math.Abs(p.Form.Left - 40) <= 2 && Math.Abs(p.Form.Top - 50) <= 2, 2000), p.Form.Location.ToString());
+
+                p.Click("maxBox");
+                Assert.True(Player.WaitFor(() => p.Form.Size == Screen.PrimaryScreen.WorkingArea.Size, 2000), "maximised");
+                p.Click("miniBox");
+                Assert.True(Player.WaitFor(() => p.Form.WindowState == FormWindowState.Minimized, 2000), "Minimized");
+                p.Click("closeBox");
+                Assert.True(p.Form.IsDisposed || !p.Form.Visible);
+            }
+        }
+
+        [Fact]
+        public void J17_RecordRunningPastTheEndIsLoggedAndStopsPlayback()
+        {
+            string log = Path.Combine(Directory.GetCurrentDirectory(), "ErrorDialog.txt");
+            File.Delete(log);
+            using (var p = new Player())
+            {
+                p.Drop(p.Video, Recording.Write("broken.h264", false, 12));
+                Assert.True(p.WaitForEnd());
+                Assert.Equal("0/0", p.Counter);
+            }
+            Assert.Contains("InvalidDataException", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void ColourConversionKeepsRedGreenAndBlue()
+        {
+            // 4:2:0 frame in limited-range BT.601: left half red, right half blue, bottom rows green luma
+            int w = 16, h = 8;
+            byte[] yuv = new byte[w * h * 3 / 2];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                    yuv[y * w + x] = (byte)(x < w / 2 ? 81 : 41);
+            for (int y = 0; y < h / 2; y++)
+                for (int x = 0; x < w / 2; x++)
+                {
+                    yuv[w * h + y * w / 2 + x] = (byte)(x < w / 4 ? 90 : 240);
+                    yuv[w * h * 5 / 4 + y * w / 2 + x] = (byte)(x < w / 4 ? 240 : 110);
+                }
+            byte[] bgr = new byte[w * h * 3];
+            Assert.True(sdk_ffmpeg.YV12ToBGR24_FFmpeg(yuv, bgr, w, h));
+            Assert.True(bgr[2] > 240 && bgr[0] < 15 && bgr[1] < 15, "red " + string.Join(",", bgr.Take(3)));
+            int right = (w - 1) * 3;
+            Assert.True(bgr[right] > 240 && bgr[right + 1] < 15 && bgr[right + 2] < 15, "blue " + string.Join(",", bgr.Skip(right).Take(3)));
+        }
+
+        [Fact]
+        public void DecodeKeepsTheOldContract()
+        {
+            long handle = sdk_ffmpeg.X264Decoder_Init();
+            Assert.True(handle > 0);
+            var h = (sdk_ffmpeg.X264_Decoder_Handle)Marshal.PtrToStructure((IntPtr)handle, typeof(sdk_ffmpeg.X264_Decoder_Handle));
+            int frames = 0, numbers = 0;
+            foreach (byte[] nal in Recording.Nals(File.ReadAllBytes(Player.Clip)).Take(8))
+            {
+                IntPtr data = Marshal.AllocHGlobal(nal.Length);
+                Marshal.Copy(nal, 0, data, nal.Length);
+                sdk_ffmpeg.av_init_packet(ref h.avpkt);
+                h.avpkt.data = data;
+                h.avpkt.size = (uint)nal.Length;
+                IntPtr packet = Marshal.AllocHGlobal(Marshal.SizeOf(h.avpkt));
+                Marshal.StructureToPtr(h.avpkt, packet, false);
+                int got = 0;
+                int used = sdk_ffmpeg.avcodec_decode_video2(h.c, h.picture, ref got, packet);
+                int type = nal[4] & 0x1f;
+                if (type == 1 || type == 5)
+                {
+                    Assert.Equal(nal.Length, used);
+                    Assert.NotEqual(0, got);
+                    var frame = (sdk_ffmpeg.AVFrame)Marshal.PtrToStructure(h.picture, typeof(sdk_ffmpeg.AVFrame));
+                    Assert.Equal(new[] { 160, 96 }, new[] { frame.width, frame.height });
+                    Assert.Equal(frames++, frame.coded_picture_number);
+                    numbers++;
+                }
+                else
+                    Assert.Equal(0, got);
+                Marshal.FreeHGlobal(packet);
+                Marshal.FreeHGlobal(data);
+            }
+            Assert.Equal(5, numbers);
+        }
+    }
+}
