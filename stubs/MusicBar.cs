@@ -2,7 +2,7 @@
 // package registry serves: only the members Form1 and its designer use. It draws the
 // bar with the played part set apart and a knob (PlayButton) at Value; a click on the
 // bar or a drag of the knob sets Value and raises OnValueChanged. A Value set by code
-// only moves the knob.
+// only moves the knob. The bar runs through the knob, which Form1 places up and down.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -21,7 +21,7 @@ namespace PlayBarEX
 
         public MusicBar()
         {
-            SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.SupportsTransparentBackColor, true);
+            SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor | ControlStyles.ResizeRedraw, true);
             PlayButton = new Control();
             PlayButton.Size = new Size(14, 14);
             PlayButton.BackColor = Color.White;
@@ -63,14 +63,9 @@ namespace PlayBarEX
             }
         }
 
-        //播放线程也会设 Value：控件的移动交给界面线程
+        // Form1 sets Value from its playback thread, with cross-thread checks off, as it sets its labels
         private void MoveKnob()
         {
-            if (InvokeRequired && IsHandleCreated)
-            {
-                BeginInvoke(new MethodInvoker(MoveKnob));
-                return;
-            }
             PlayButton.Left = Position;
             Invalidate();
         }
@@ -101,7 +96,7 @@ namespace PlayBarEX
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            int y = (Height - barWidth) / 2;
+            int y = PlayButton.Top + (PlayButton.Height - barWidth) / 2;
             int played = Position + PlayButton.Width / 2;
             using (Brush rest = new SolidBrush(Color.FromArgb(90, 90, 90)))
                 e.Graphics.FillRectangle(rest, 0, y, Width, barWidth);
