@@ -5,6 +5,7 @@
 // only moves the knob. The bar runs through the knob, which Form1 places up and down.
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace PlayBarEX
@@ -18,6 +19,7 @@ namespace PlayBarEX
         private double maxValue = 100;
         private double value;
         private bool dragging;
+        private int knobPosted;
 
         public MusicBar()
         {
@@ -63,9 +65,16 @@ namespace PlayBarEX
             }
         }
 
-        // Form1 sets Value from its playback thread, with cross-thread checks off, as it sets its labels
+        // Form1 sets Value from its playback thread: the knob moves on the UI thread (libgdiplus
+        // regions are not safe across threads), one move posted at a time
         private void MoveKnob()
         {
+            if (InvokeRequired && IsHandleCreated)
+            {
+                if (Interlocked.Exchange(ref knobPosted, 1) == 0)
+                    BeginInvoke(new MethodInvoker(() => { knobPosted = 0; MoveKnob(); }));
+                return;
+            }
             PlayButton.Left = Position;
             Invalidate();
         }

@@ -22,6 +22,13 @@ namespace PlayerTests
 
         public Player()
         {
+            Thread left = Playback;     // a failed test may leave its playback behind
+            if (left != null && left.IsAlive)
+            {
+                try { left.Resume(); } catch (ThreadStateException) { }
+                left.Abort();
+                left.Join(2000);
+            }
             Form.Show();
             Pump(300);
         }
@@ -32,9 +39,9 @@ namespace PlayerTests
         public PictureBox Video => Get<PictureBox>("pictureBox1");
         public string Counter => Label("label7").Text;
         public int Played => int.Parse(Counter.Split('/')[0]);
-        public Thread Playback => (Thread)typeof(Form1).GetField("setimage", All).GetValue(null);
+        public static Thread Playback => (Thread)typeof(Form1).GetField("setimage", All).GetValue(null);
         public bool Playing => Playback != null && Playback.IsAlive;
-        public bool Paused => Playing && (Playback.ThreadState & System.Threading.ThreadState.Suspended) != 0;
+        public bool Paused => Playing && (Playback.ThreadState & (System.Threading.ThreadState.Suspended | System.Threading.ThreadState.SuspendRequested)) != 0;
 
         public static void Pump(int ms)
         {

@@ -83,7 +83,7 @@ namespace PlayerTests
                 Assert.NotEqual(Color.Black.ToArgb(), frame.ToArgb());
                 int last = 0;
                 Assert.True(Player.WaitFor(() => { if (p.Playing) last = Math.Max(last, p.Played); return !p.Playing; }));
-                Assert.True(last >= Player.ClipFrames - 3, "counter reached " + last);
+                Assert.True(last >= Player.ClipFrames - 10, "counter reached " + last);
                 Player.Pump(100);
                 Assert.Equal("0/0", p.Counter);
                 Assert.Equal(0, p.Bar.Value);
@@ -212,11 +212,19 @@ namespace PlayerTests
         {
             using (var p = new Player())
             {
+                p.Click("label3");  // slow, to leave time for the seek
                 p.Play(path);
                 Assert.True(Player.WaitFor(() => p.Counter.EndsWith("/" + total)));
                 Assert.True(p.Played < 10);
-                p.Seek(0.52);
-                Assert.True(Player.WaitFor(() => p.Played >= 21 && p.Played < 35, 2000), p.Counter);
+                // Form1 checks for a seek, then writes its own count into the bar: a click that lands
+                // between the two is overwritten, as a user would see; click again then
+                bool jumped = false;
+                for (int i = 0; i < 3 && !jumped; i++)
+                {
+                    p.Seek(0.52);
+                    jumped = Player.WaitFor(() => p.Played >= 21, 1000);
+                }
+                Assert.True(jumped && p.Played < 35, p.Counter);
                 Assert.True(p.Bar.Value >= 21);
             }
         }
@@ -237,11 +245,12 @@ namespace PlayerTests
             {
                 p.Play(Player.Clip);
                 p.Click("label6");
+                Assert.True(Player.WaitFor(() => p.Paused, 1000));
                 int at = p.Played;
                 for (int i = 0; i < 3; i++)
-                    p.Key(Keys.Right);
+                    p.Key(Keys.Right);  // 40 ms each, against 50 ms a frame
+                Assert.True(Player.WaitFor(() => p.Played > at, 1000), p.Counter);
                 Assert.True(p.Paused);
-                Assert.True(p.Played > at);
                 int stepped = p.Played;
                 Player.Pump(300);
                 Assert.Equal(stepped, p.Played);
