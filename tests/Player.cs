@@ -135,6 +135,10 @@ namespace PlayerTests
             if (Playing)
                 Menu("关闭文件");
             WaitFor(() => !Playing, 3000);
+            // Form1 leaves Graphics of its windows to the finalizer (full screen, aborted frames):
+            // let them go while the windows are still there
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Form.Close();
             Form.Dispose();
             Pump(50);
