@@ -47,12 +47,13 @@ typedef struct memdc {
 static memdc *dcs;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
-static memdc *find_dc(void *h)
+/* The link that points at record h, or the list's end when h is no record of ours */
+static memdc **link_of(void *h)
 {
-    memdc *d;
-    for (d = dcs; d && d != h; d = d->next)
+    memdc **p;
+    for (p = &dcs; *p && *p != h; p = &(*p)->next)
         ;
-    return d;
+    return p;
 }
 
 void *CreateCompatibleDC(void *hdc)
@@ -73,7 +74,7 @@ void *SelectObject(void *hdc, void *obj)
     void *old = NULL;
     memdc *d;
     pthread_mutex_lock(&lock);
-    if ((d = find_dc(hdc))) {
+    if ((d = *link_of(hdc))) {
         old = d->object;
         d->object = obj;
     }
@@ -87,8 +88,7 @@ int DeleteObject(void *h)
     if (!h)
         return 0;
     pthread_mutex_lock(&lock);
-    for (p = &dcs; *p && *p != h; p = &(*p)->next)
-        ;
+    p = link_of(h);
     if (*p) {
         *p = ((memdc *)h)->next;
         pthread_mutex_unlock(&lock);
@@ -162,7 +162,7 @@ int StretchBlt(void *dest, int x, int y, int w, int h, void *src, int sx, int sy
     GpStatus status;
     (void)rop;
     pthread_mutex_lock(&lock);
-    if ((d = find_dc(src)))
+    if ((d = *link_of(src)))
         image = d->object;
     pthread_mutex_unlock(&lock);
     if (!image || GdipReleaseDC(dest, dest) != 0)
