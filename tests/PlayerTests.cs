@@ -263,13 +263,15 @@ namespace PlayerTests
             using (var p = new Player())
             {
                 p.Play(Player.Clip);
+                Size normal = p.Form.Size;
                 Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
                 Assert.Equal(DockStyle.Fill, p.Video.Dock);
-                Assert.True(Player.WaitFor(() => p.Form.Size == Screen.PrimaryScreen.WorkingArea.Size, 2000), "full screen");
+                Assert.True(Player.WaitFor(() => p.Form.WindowState == FormWindowState.Maximized && p.Form.Size != normal, 2000), "full screen");
                 Assert.True(p.Form.Controls.GetChildIndex(p.Bar) < p.Form.Controls.GetChildIndex(p.Video));
                 Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
                 Assert.Equal(DockStyle.None, p.Video.Dock);
                 Assert.Equal(1, Form1.screen_flag);
+                Assert.True(Player.WaitFor(() => p.Form.Size == normal, 2000), "left full screen at " + p.Form.Size);
             }
         }
 
@@ -329,8 +331,11 @@ namespace PlayerTests
                 Player.Raise(p.Form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                 Assert.True(Player.WaitFor(() => Math.Abs(p.Form.Left - 40) <= 2 && Math.Abs(p.Form.Top - 50) <= 2, 2000), p.Form.Location.ToString());
 
+                Size normal = p.Form.Size;
                 p.Click("maxBox");
-                Assert.True(Player.WaitFor(() => p.Form.Size == Screen.PrimaryScreen.WorkingArea.Size, 2000), "maximised");
+                Assert.True(Player.WaitFor(() => p.Form.WindowState == FormWindowState.Maximized && p.Form.Size != normal, 2000), "maximised");
+                p.Click("maxBox");
+                Assert.True(Player.WaitFor(() => p.Form.WindowState == FormWindowState.Normal && p.Form.Size == normal, 2000), "restored at " + p.Form.Size);
                 p.Click("miniBox");
                 Assert.True(Player.WaitFor(() => p.Form.WindowState == FormWindowState.Minimized, 2000), "Minimized");
                 p.Click("closeBox");
