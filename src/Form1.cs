@@ -118,6 +118,24 @@ namespace WindowsFormsApplication1
                 Application.DoEvents();
             }
         }
+        //Mono 不把播放线程对控件的修改交给界面线程，这里用 Invoke 交过去；被中止的播放线程交来的修改丢弃，窗口已关闭时不交
+        private void InvokeOnUiThread(MethodInvoker update)
+        {
+            Thread player = Thread.CurrentThread;
+            try
+            {
+                this.Invoke((MethodInvoker)delegate
+                {
+                    if (player.IsAlive && (player.ThreadState & System.Threading.ThreadState.AbortRequested) == 0)
+                        update();
+                });
+            }
+            catch (InvalidOperationException)
+            {
+                if (IsHandleCreated)
+                    throw;
+            }
+        }
         private void pictureBox1_DragEnter(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop)) e.Effect = DragDropEffects.Link; else e.Effect = DragDropEffects.None;
@@ -353,8 +371,11 @@ namespace WindowsFormsApplication1
             int nWidth = 0;
             int nHeight = 0;
             Int32 all_frames = 0;
-            label8.Text = "-1";
-            label5.Text = "0:0:0/0:0:0";
+            InvokeOnUiThread(delegate
+            {
+                label8.Text = "-1";
+                label5.Text = "0:0:0/0:0:0";
+            });
             // 开始播放
             while (fs.Position + 4 < fs.Length)
             {
@@ -437,7 +458,7 @@ namespace WindowsFormsApplication1
                                 
                                 try
                                 {
-                                    label7.Text = all_frames + "/" + total_frames;
+                                    InvokeOnUiThread(delegate { label7.Text = all_frames + "/" + total_frames; });
                                 }
                                 catch (Exception ex)
                                 {
@@ -452,12 +473,15 @@ namespace WindowsFormsApplication1
                 }
                 k++;
             }
-            pictureBox1.Image = null;
-            musicBar1.Value = 0;
-            LabelInit();
-            label4.Visible = true;
-            label5.Text = "0:0:0/0:0:0";
-            label7.Text = "0/0";
+            InvokeOnUiThread(delegate
+            {
+                pictureBox1.Image = null;
+                musicBar1.Value = 0;
+                LabelInit();
+                label4.Visible = true;
+                label5.Text = "0:0:0/0:0:0";
+                label7.Text = "0/0";
+            });
             return 1;
 
 
@@ -569,11 +593,14 @@ namespace WindowsFormsApplication1
                     string str_totalTime1 = hour1 + ":" + min1 + ":" + sec_m1;
                     try
                     {
-                        label5.Text = str_totalTime1 + "/" + str_totalTime;
-                        if (screen_flag == 0)
-                            label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
-                        else
-                            label5.Location = new Point(this.Width - label5.Width - 20, label5.Location.Y);
+                        InvokeOnUiThread(delegate
+                        {
+                            label5.Text = str_totalTime1 + "/" + str_totalTime;
+                            if (screen_flag == 0)
+                                label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
+                            else
+                                label5.Location = new Point(this.Width - label5.Width - 20, label5.Location.Y);
+                        });
                     }
                     catch (Win32Exception ex)
                     {
@@ -588,7 +615,7 @@ namespace WindowsFormsApplication1
                     {
                         try
                         {
-                            label7.Text = index + "/" + total_frames;
+                            InvokeOnUiThread(delegate { label7.Text = index + "/" + total_frames; });
                         }
                         catch (Exception ex)
                         {
@@ -646,12 +673,15 @@ namespace WindowsFormsApplication1
                 }
                 index++;
             }
-            pictureBox1.Image = null;
-            musicBar1.Value = 0;
-            LabelInit();
-            label4.Visible = true;
-            label5.Text = "0:0:0/0:0:0";
-            label7.Text = "0/0";
+            InvokeOnUiThread(delegate
+            {
+                pictureBox1.Image = null;
+                musicBar1.Value = 0;
+                LabelInit();
+                label4.Visible = true;
+                label5.Text = "0:0:0/0:0:0";
+                label7.Text = "0/0";
+            });
 
         }
         public int notstandard_h264(FileStream fs)
@@ -670,7 +700,7 @@ namespace WindowsFormsApplication1
             Marshal.Copy(temp, 0, Ptr_fileheader, Marshal.SizeOf(st_file_header));
             st_file_header = (sdk_ffmpeg.st_save_file_header)Marshal.PtrToStructure(Ptr_fileheader, typeof(sdk_ffmpeg.st_save_file_header));
             uint on_ok = st_file_header.m_on_ok;
-            label8.Text = on_ok.ToString();
+            InvokeOnUiThread(delegate { label8.Text = on_ok.ToString(); });
             uint av_all_size = st_file_header.m_av_map_all_szie;
             
             if (on_ok == 1)//文件关闭后有总大小
@@ -738,11 +768,14 @@ namespace WindowsFormsApplication1
                         string str_totalTime1 = hour1 + ":" + min1 + ":" + sec_m1;
                         try
                         {
-                            label5.Text = str_totalTime1 + "/" + str_totalTime;
-                            if (screen_flag == 0)
-                                label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
-                            else
-                                label5.Location = new Point(this.Width - label5.Width - 20, label5.Location.Y);
+                            InvokeOnUiThread(delegate
+                            {
+                                label5.Text = str_totalTime1 + "/" + str_totalTime;
+                                if (screen_flag == 0)
+                                    label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
+                                else
+                                    label5.Location = new Point(this.Width - label5.Width - 20, label5.Location.Y);
+                            });
                         }
                         catch (Win32Exception ex)
                         {
@@ -834,16 +867,19 @@ namespace WindowsFormsApplication1
                             musicBar1.Value = 0;
                         }
                         //显示帧的数量
-                        label7.Text = all_frames + "/" + total_frames;
+                        InvokeOnUiThread(delegate { label7.Text = all_frames + "/" + total_frames; });
                         GC.Collect();
                     }
                 }
-                pictureBox1.Image = null;
-                musicBar1.Value = 0;
-                LabelInit();
-                label4.Visible = true;
-                label5.Text = "0:0:0/0:0:0";
-                label7.Text = "0/0";
+                InvokeOnUiThread(delegate
+                {
+                    pictureBox1.Image = null;
+                    musicBar1.Value = 0;
+                    LabelInit();
+                    label4.Visible = true;
+                    label5.Text = "0:0:0/0:0:0";
+                    label7.Text = "0/0";
+                });
                 return 1;
 
             }

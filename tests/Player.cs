@@ -145,22 +145,22 @@ namespace PlayerTests
         }
     }
 
-    // Recorder files built from the test clip: a header, one record per NAL unit (its sector,
-    // then the unit), and for a closed recording the map of all sectors at the end.
+    // Recorder files built from the test clip, played once or repeated: a header, one record per
+    // NAL unit (its sector, then the unit), and for a closed recording the map of all sectors at the end.
     static class Recording
     {
         public const ulong Start = 1700000000000;
         public const int FrameMs = 100;
         public static readonly int Records = Nals(File.ReadAllBytes(Player.Clip)).Count();
 
-        public static string Write(string name, bool closed, int brokenRecord = -1)
+        public static string Write(string name, bool closed, int brokenRecord = -1, int repeat = 1)
         {
             int headerSize = Marshal.SizeOf(typeof(sdk_ffmpeg.st_save_file_header));
             int sectorSize = Marshal.SizeOf(typeof(sdk_ffmpeg.st_fsav_av_map_sector));
             var body = new MemoryStream();
             var map = new MemoryStream();
             int frame = 0, index = 0;
-            foreach (byte[] nal in Nals(File.ReadAllBytes(Player.Clip)))
+            foreach (byte[] nal in Enumerable.Repeat(Nals(File.ReadAllBytes(Player.Clip)), repeat).SelectMany(n => n))
             {
                 var sector = new sdk_ffmpeg.st_fsav_av_map_sector
                 {

@@ -181,6 +181,17 @@ namespace PlayerTests
                 Assert.True(Showing(p.Label("label5_5").Image, "faston"));
             });
             Assert.True(fast < 1900, "fast took " + fast);
+            // long enough for the playback thread's label updates to meet the window's own paints
+            foreach (bool closed in new[] { true, false })
+                using (var p = new Player())
+                {
+                    p.Menu("快进");
+                    p.Play(Recording.Write(closed ? "fast-closed.h264" : "fast-open.h264", closed, repeat: 10));
+                    Assert.True(p.WaitForEnd(30000));
+                    Player.Pump(100);
+                    Assert.Equal("0/0", p.Counter);
+                    Assert.Equal("0:0:0/0:0:0", p.Label("label5").Text);
+                }
             using (var p = new Player())
             {
                 p.Menu("快进");
