@@ -1037,6 +1037,8 @@ namespace WindowsFormsApplication1
                     GCHandle hObject = GCHandle.Alloc(bufBmp, GCHandleType.Pinned);
                     IntPtr Scan0 = (IntPtr)hObject.AddrOfPinnedObject();
                     Bitmap btmp = new Bitmap(nWidth, nHeight, wid, System.Drawing.Imaging.PixelFormat.Format24bppRgb, Scan0);
+                    Graphics graphics = null, g = null;
+                    IntPtr dc = IntPtr.Zero, dc1 = IntPtr.Zero;
 
                     try
                     {
@@ -1044,13 +1046,13 @@ namespace WindowsFormsApplication1
 
                         //libgdiplus 6.1 在 Graphics.FromImage 之后复制 24 位位图会崩溃，先取 HBITMAP
                         IntPtr Bmp1 = btmp.GetHbitmap();
-                        Graphics graphics = Graphics.FromImage(btmp);
-                        Graphics g = pictureBox1.CreateGraphics();
-                        IntPtr dc1 = g.GetHdc();
+                        graphics = Graphics.FromImage(btmp);
+                        g = pictureBox1.CreateGraphics();
+                        dc1 = g.GetHdc();
                         IntPtr TempDC = NativeMethods.CreateCompatibleDC(dc1);
                         IntPtr oldBmp1 = NativeMethods.SelectObject(TempDC, IntPtr.Zero);
 
-                        IntPtr dc = graphics.GetHdc();
+                        dc = graphics.GetHdc();
                         IntPtr TempDC1 = NativeMethods.CreateCompatibleDC(dc);
                         IntPtr oldBmp = NativeMethods.SelectObject(TempDC1, Bmp1);
                         sdk_ffmpeg.SetStretchBltMode(dc1, (int)EnumStretchMode.STRETCH_HALFTONE);
@@ -1061,10 +1063,6 @@ namespace WindowsFormsApplication1
                         NativeMethods.DeleteObject(TempDC);
                         NativeMethods.DeleteObject(TempDC1);
                         NativeMethods.DeleteObject(Bmp1);
-                        g.ReleaseHdc();
-                        graphics.ReleaseHdc();
-                        g.Dispose();
-                        graphics.Dispose();
                         #endregion
                     }
                     catch (Exception ex)
@@ -1074,6 +1072,11 @@ namespace WindowsFormsApplication1
                     }
                     finally
                     {
+                        //中止播放线程可能落在 GetHdc 与 ReleaseHdc 之间，Mono 终结仍持有 DC 的 Graphics 时会使程序崩溃，所以在这里释放
+                        if (dc1 != IntPtr.Zero) g.ReleaseHdc();
+                        if (dc != IntPtr.Zero) graphics.ReleaseHdc();
+                        if (g != null) g.Dispose();
+                        if (graphics != null) graphics.Dispose();
                         hObject.Free();
                         Marshal.FreeHGlobal(temp_s);
                         bufBmp = null;

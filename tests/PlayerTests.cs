@@ -302,6 +302,27 @@ namespace PlayerTests
                 Assert.Equal(0, p.Bar.Value);
                 Assert.True(p.Label("label4").Visible);
                 Assert.Equal(Player.ResourceColour("background"), p.Screen(p.Video, 10, 10).ToArgb());
+                // closes during fast play, whose abort can land in a frame's drawing; fast starts once a frame shows,
+                // as the test's DoEvents can keep busy until a fast file's end. The test host drops exceptions of
+                // finalizers (legacyUnhandledExceptionPolicy), so a Graphics left holding its DC kills only the program
+                string plain = Path.GetFullPath("close-plain.h264");
+                File.WriteAllBytes(plain, Enumerable.Repeat(File.ReadAllBytes(Player.Clip), 5).SelectMany(b => b).ToArray());
+                string[] files = { plain, Recording.Write("close-closed.h264", true, repeat: 5), Recording.Write("close-open.h264", false, repeat: 5) };
+                for (int i = 0; i < 9; i++)
+                {
+                    p.Play(files[i % 3]);
+                    p.Menu("快进");
+                    Player.Pump(200);
+                    p.Menu("关闭文件");
+                    Assert.True(p.WaitForEnd(2000));
+                    Assert.Equal("0/0", p.Counter);
+                }
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                p.Play(Player.Clip);
+                Assert.True(p.WaitForEnd());
+                Player.Pump(100);
+                Assert.Equal("0/0", p.Counter);
             }
             // Abort lands where it lands: Form1's catch blocks log a ThreadAbortException, nothing else may be there
             string logged = File.Exists(log) ? File.ReadAllText(log) : "";
