@@ -153,7 +153,7 @@ namespace PlayerTests
         public const int FrameMs = 100;
         public static readonly int Records = Nals(File.ReadAllBytes(Player.Clip)).Count();
 
-        public static string Write(string name, bool closed, int brokenRecord = -1, int repeat = 1)
+        public static string Write(string name, bool closed, int brokenRecord = -1, int repeat = 1, int frameMs = FrameMs)
         {
             int headerSize = Marshal.SizeOf(typeof(sdk_ffmpeg.st_save_file_header));
             int sectorSize = Marshal.SizeOf(typeof(sdk_ffmpeg.st_fsav_av_map_sector));
@@ -167,8 +167,8 @@ namespace PlayerTests
                     m_av_flag = 176,
                     m_av_size = (uint)(sectorSize + nal.Length),
                     m_av_position = (uint)(headerSize + body.Length),
-                    m_av_time_stamp = Start + (ulong)(frame * FrameMs),
-                    m_av_rtp_time_stamp = (uint)(frame * FrameMs * 90),
+                    m_av_time_stamp = Start + (ulong)(frame * frameMs),
+                    m_av_rtp_time_stamp = (uint)(frame * frameMs * 90),
                 };
                 if (index++ == brokenRecord)
                     sector.m_av_size = 1 << 30;
@@ -187,7 +187,7 @@ namespace PlayerTests
                 m_av_map_all_szie = closed ? (uint)map.Length : 0,
                 m_av_map_seek_idx = closed ? (uint)(headerSize + body.Length) : 0,
                 m_start_timestp = Start,
-                m_end_timestp = Start + (ulong)(frame * FrameMs),
+                m_end_timestp = Start + (ulong)(frame * frameMs),
             };
             string path = Path.GetFullPath(name);
             using (var file = File.Create(path))

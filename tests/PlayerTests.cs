@@ -160,13 +160,13 @@ namespace PlayerTests
         }
 
         // Normal pacing is 50 ms a frame: the clip's 40 frames take at least 1950 ms.
-        static long PlayTime(Action<Player> speed)
+        static long PlayTime(Action<Player> speed, string file = null)
         {
             using (var p = new Player())
             {
                 speed(p);
                 var watch = Stopwatch.StartNew();
-                p.Drop(p.Video, Player.Clip);
+                p.Drop(p.Video, file ?? Player.Clip);
                 Assert.True(p.WaitForEnd());
                 return watch.ElapsedMilliseconds;
             }
@@ -175,12 +175,14 @@ namespace PlayerTests
         [Fact]
         public void J9_FastPlaysWithoutPacing()
         {
+            // paced, this recording takes 40 x 500 ms; a frame's own work (here up to 60 ms at times)
+            // can outlast the plain stream's 50 ms pacing, so that one can't show the difference
             long fast = PlayTime(p =>
             {
                 p.Click("label5_5");
                 Assert.True(Showing(p.Label("label5_5").Image, "faston"));
-            });
-            Assert.True(fast < 1900, "fast took " + fast);
+            }, Recording.Write("fast-timed.h264", true, frameMs: 500));
+            Assert.True(fast < 10000, "fast took " + fast);
             // long enough for the playback thread's label updates to meet the window's own paints
             foreach (bool closed in new[] { true, false })
                 using (var p = new Player())
