@@ -159,7 +159,8 @@ namespace PlayerTests
             }
         }
 
-        // Normal pacing is 50 ms a frame: the clip's 40 frames take at least 1950 ms.
+        // From the drop to the end of playback, of the clip unless a file is given. The clip's 40 frames
+        // are paced 50 ms apart, 100 ms when slow; a recording's by their stamps.
         static long PlayTime(Action<Player> speed, string file = null)
         {
             using (var p = new Player())
