@@ -33,6 +33,7 @@ namespace WindowsFormsApplication1
         int total_frames = 0;
         private int time_flag = 1;//关闭定时器标志
         private static Thread setimage = null;//开启主线程
+        private Thread getallframes = null;//统计总帧数的线程
         public FileStream fs = null;
         private FileStream fs_count = null;
         public int move_flag = 1;
@@ -108,6 +109,8 @@ namespace WindowsFormsApplication1
             {
                 pictureBox_Click();
             }
+            else
+                return base.ProcessCmdKey(ref msg, keyData);
             return true;
         }
         public static void Delay(int milliSecond)
@@ -350,7 +353,7 @@ namespace WindowsFormsApplication1
                 fs.Seek(-4, SeekOrigin.Current);
                 musicBar1.MaxValue = 1;
                 total_frames_flag = 0;
-                Thread getallframes = new Thread(gettotal_frames);
+                getallframes = new Thread(gettotal_frames);
                 getallframes.IsBackground = true;
                 getallframes.Start();
                 file_length = fs.Length;
@@ -379,6 +382,8 @@ namespace WindowsFormsApplication1
             // 开始播放
             while (fs.Position + 4 < fs.Length)
             {
+                if (k + 4 > y.Length)//一帧比文件的十分之一还大时加大缓冲
+                    Array.Resize(ref y, y.Length * 2 + 4);
                 y[k] = br.ReadByte();
                 //整个文件后半段全是0，加判断不读
                 if (y[k] == 0&&k>4)
@@ -420,7 +425,9 @@ namespace WindowsFormsApplication1
                                     all_frames = total_frames;
                                 //更新进度条部分
                                  
-                                //等于0代表用户拖动进度条
+                                //等于0代表用户拖动进度条；总帧数统计完之前不能定位，这次拖动作废
+                                if (move_flag == 0 && total_frames_flag != 1)
+                                    move_flag = 1;
                                 if (move_flag == 0)
                                 {
                                     move_flag = 1;
@@ -523,6 +530,7 @@ namespace WindowsFormsApplication1
             br.Read(temp, 0, Marshal.SizeOf(st_file_header));
             Marshal.Copy(temp, 0, Ptr_fileheader, Marshal.SizeOf(st_file_header));
             st_file_header = (sdk_ffmpeg.st_save_file_header)Marshal.PtrToStructure(Ptr_fileheader, typeof(sdk_ffmpeg.st_save_file_header));
+            Marshal.FreeHGlobal(Ptr_fileheader);
             uint start_position = st_file_header.m_av_map_seek_idx;
             int length = Marshal.SizeOf(st_av_map_sec);
             fs_temp.Seek(start_position, SeekOrigin.Begin);
@@ -549,6 +557,7 @@ namespace WindowsFormsApplication1
                 VideoMapSector[video_count] = st_av_map_sec;
                 video_count++;
             }
+            Marshal.FreeHGlobal(Ptr_mapsector);
 
             Int64 X264_Decoder_Handle = sdk_ffmpeg.X264Decoder_Init();
             int index = 0;
@@ -610,7 +619,9 @@ namespace WindowsFormsApplication1
                     int sub_size = X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)subsize, ref nWidth2, ref nHeight2);
                     
                     if (sub_size < 0 || display_time <= 0)
-                    { }
+                    {
+                        Marshal.FreeHGlobal(pDataIn);
+                    }
                     else
                     {
                         try
@@ -646,22 +657,29 @@ namespace WindowsFormsApplication1
                         {
                             index = (int)(musicBar1.Value * VideoMapSector.Length / musicBar1.MaxValue);
                             move_flag = 1;
-                            fs_temp.Seek(VideoMapSector[index].m_av_position, SeekOrigin.Begin);
-                            while (true)
+                            try
                             {
-                                fs_temp.Seek(length, SeekOrigin.Current);
-                                if (br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 1)
+                                fs_temp.Seek(VideoMapSector[index].m_av_position, SeekOrigin.Begin);
+                                while (true)
                                 {
-                                    if ((br.ReadByte() & 0x01f) == 0x05)
+                                    fs_temp.Seek(length, SeekOrigin.Current);
+                                    if (br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 1)
                                     {
-                                        break;
-                                    }
-                                    else
-                                    {
-                                        index++;
-                                        fs_temp.Seek(VideoMapSector[index].m_av_position, SeekOrigin.Begin);
+                                        if ((br.ReadByte() & 0x01f) == 0x05)
+                                        {
+                                            break;
+                                        }
+                                        else
+                                        {
+                                            index++;
+                                            fs_temp.Seek(VideoMapSector[index].m_av_position, SeekOrigin.Begin);
+                                        }
                                     }
                                 }
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(ex);
                             }
                             index = index - 1;
                         }
@@ -699,6 +717,7 @@ namespace WindowsFormsApplication1
             //PX4为64位，32位长度为16，再加10纠错
             Marshal.Copy(temp, 0, Ptr_fileheader, Marshal.SizeOf(st_file_header));
             st_file_header = (sdk_ffmpeg.st_save_file_header)Marshal.PtrToStructure(Ptr_fileheader, typeof(sdk_ffmpeg.st_save_file_header));
+            Marshal.FreeHGlobal(Ptr_fileheader);
             uint on_ok = st_file_header.m_on_ok;
             InvokeOnUiThread(delegate { label8.Text = on_ok.ToString(); });
             uint av_all_size = st_file_header.m_av_map_all_szie;
@@ -707,6 +726,7 @@ namespace WindowsFormsApplication1
             {
                 int sizeofsec = Marshal.SizeOf(st_av_map_sec);
                 total_frames = (int)((long)av_all_size / sizeofsec);
+                Marshal.FreeHGlobal(Ptr_mapsector);
                 notstand_map(fs);
                 return 0;
 
@@ -730,7 +750,7 @@ namespace WindowsFormsApplication1
                 total_frames = 0;
                 total_frames_flag = 0;
                 musicBar1.MaxValue = 1;
-                Thread getallframes = new Thread(gettotal_frames);
+                getallframes = new Thread(gettotal_frames);
                 getallframes.IsBackground = true;
                 getallframes.Start();
                 int length = Marshal.SizeOf(typeof(sdk_ffmpeg.st_fsav_av_map_sector));
@@ -738,6 +758,9 @@ namespace WindowsFormsApplication1
                 {
                     Stopwatch watch = new Stopwatch();
                     watch.Start();
+                    //总帧数统计完之前或拖到 0 处的拖动不定位（见下面的定位）：作废，记录头照常读
+                    if (move_flag == 0 && (total_frames_flag != 1 || musicBar1.Value <= 0))
+                        move_flag = 1;
                     try
                     {
                         if (move_flag != 0)
@@ -836,21 +859,28 @@ namespace WindowsFormsApplication1
                         all_frames = (int)musicBar1.Value;
                         while (true)
                         {
-
-                            byte flag = br.ReadByte();
-                            if (flag == 0x01)
+                            try
                             {
-                                long before = fs.Position;
-                                fs.Seek(-4, SeekOrigin.Current);
-                                if (br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 1)
+                                byte flag = br.ReadByte();
+                                if (flag == 0x01)
                                 {
-                                    all_frames++;
-                                    byte temp223 = br.ReadByte();
-                                    if ((temp223 & 0x01f) == 0x05)
-                                        break;
-                                }
-                                fs.Position = before;
+                                    long before = fs.Position;
+                                    fs.Seek(-4, SeekOrigin.Current);
+                                    if (br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 1)
+                                    {
+                                        all_frames++;
+                                        byte temp223 = br.ReadByte();
+                                        if ((temp223 & 0x01f) == 0x05)
+                                            break;
+                                    }
+                                    fs.Position = before;
 
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(ex);
+                                break;
                             }
                         }
                         fs.Seek(-5-length, SeekOrigin.Current);
@@ -858,6 +888,7 @@ namespace WindowsFormsApplication1
                     }
                     else
                     {
+                        move_flag = 1;//不能定位的拖动作废
                         if (musicBar1.MaxValue != 1)
                         {
                             musicBar1.Value = all_frames;
@@ -880,6 +911,7 @@ namespace WindowsFormsApplication1
                     label5.Text = "0:0:0/0:0:0";
                     label7.Text = "0/0";
                 });
+                Marshal.FreeHGlobal(Ptr_mapsector);
                 return 1;
 
             }
@@ -982,11 +1014,15 @@ namespace WindowsFormsApplication1
                 catch (Exception ex)
                 {
                     WriteLog(ex);
+                    Marshal.FreeHGlobal(pPkt);
                     return 0;
                 }
 
                 if (pX264_Decoder_Handle.comsumedSize < 0)
+                {
+                    Marshal.FreeHGlobal(pPkt);
                     return -2;
+                }
 
                 if (pX264_Decoder_Handle.got_picture != 0)
                 {
@@ -999,7 +1035,10 @@ namespace WindowsFormsApplication1
                     nWidth = structAVFrame.width;
                     nHeight = structAVFrame.height;
                     if (nWidth <= 0 || nHeight <= 0)
+                    {
+                        Marshal.FreeHGlobal(pPkt);
                         return -2;
+                    }
                     int planeY = Math.Max(1280 * 720, nWidth * nHeight);
                     byte[] tempY = new byte[planeY + 1024];
                     byte[] tempU = new byte[planeY / 4 + 1024];
@@ -1031,7 +1070,10 @@ namespace WindowsFormsApplication1
                     #endregion
 
                     if (!flag)
+                    {
+                        Marshal.FreeHGlobal(pPkt);
                         return -2;
+                    }
 
                     int wid = nWidth * 3;
                     GCHandle hObject = GCHandle.Alloc(bufBmp, GCHandleType.Pinned);
@@ -1060,14 +1102,15 @@ namespace WindowsFormsApplication1
 
                         NativeMethods.SelectObject(TempDC, oldBmp1);
                         NativeMethods.SelectObject(TempDC1, oldBmp);
-                        NativeMethods.DeleteObject(TempDC);
-                        NativeMethods.DeleteObject(TempDC1);
+                        NativeMethods.DeleteDC(TempDC);
+                        NativeMethods.DeleteDC(TempDC1);
                         NativeMethods.DeleteObject(Bmp1);
                         #endregion
                     }
                     catch (Exception ex)
                     {
                         WriteLog(ex);
+                        Marshal.FreeHGlobal(pPkt);
                         return 0;
                     }
                     finally
@@ -1106,9 +1149,11 @@ namespace WindowsFormsApplication1
                     long temp = (long)(IntPtr)pX264_Decoder_Handle.avpkt.data;
                     temp += pX264_Decoder_Handle.comsumedSize;
                     pX264_Decoder_Handle.avpkt.data = (IntPtr)temp;
+                    Marshal.StructureToPtr(pX264_Decoder_Handle.avpkt, pPkt, false);
                 }
 
             }
+            Marshal.FreeHGlobal(pPkt);
             GC.Collect();
             return width;
 
@@ -1133,7 +1178,9 @@ namespace WindowsFormsApplication1
                     state_flag = PlayerState.Play;
                 }
                 setimage.Abort();
+                setimage.Join();
             }
+            CloseStreams();
             fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             fs_count = new FileStream(path, FileMode.Open, FileAccess.Read);
             setimage = new Thread(new ThreadStart(setImage));
@@ -1141,6 +1188,19 @@ namespace WindowsFormsApplication1
             setimage.Start();
             musicBar1.Value = 0;
             label6.Image = WindowsFormsApplication1.Properties.Resources.pauseon;
+        }
+        //停下上一个文件的统计线程，关闭它的两个流
+        private void CloseStreams()
+        {
+            if (getallframes != null && getallframes.IsAlive)
+            {
+                getallframes.Abort();
+                getallframes.Join();
+            }
+            if (fs != null)
+                fs.Close();
+            if (fs_count != null)
+                fs_count.Close();
         }
         private void 打开文件ToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -1356,7 +1416,13 @@ namespace WindowsFormsApplication1
             //带反射绘制白色背景图片
             if (!(setimage == null || !setimage.IsAlive))
             {
+                if (state_flag == PlayerState.Stop)
+                {
+                    setimage.Resume();
+                    state_flag = PlayerState.Play;
+                }
                 setimage.Abort();
+                setimage.Join();
                 LabelInit();
                 musicBar1.Value = 0;
                 label5.Text = "0:0:0/0:0:0";
@@ -1377,13 +1443,14 @@ namespace WindowsFormsApplication1
                 int mm = NativeMethods.StretchBlt(dc1, 0, 0, pictureBox1.Width, pictureBox1.Height, TempDC1, 0, 0, Bmp.Width, Bmp.Height, 0xCC0020);
                 NativeMethods.SelectObject(TempDC, oldBmp1);
                 NativeMethods.SelectObject(TempDC1, oldBmp);
-                NativeMethods.DeleteObject(TempDC);
-                NativeMethods.DeleteObject(TempDC1);
+                NativeMethods.DeleteDC(TempDC);
+                NativeMethods.DeleteDC(TempDC1);
                 NativeMethods.DeleteObject(Bmp1);
                 g.ReleaseHdc();
                 graph.ReleaseHdc();
 
             }
+            CloseStreams();
             this.label4.Location = new Point((this.pictureBox1.Width - 250) / 2, this.pictureBox1.Location.Y + (this.pictureBox1.Height - 190) / 2);
             this.label4.Visible = true;
 

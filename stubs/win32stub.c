@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Win32 DLLs gdi32 and kernel32, which Linux lacks: the calls
- * the player makes (CreateCompatibleDC, SelectObject, DeleteObject, StretchBlt,
+ * the player makes (CreateCompatibleDC, SelectObject, DeleteObject, DeleteDC, StretchBlt,
  * SetStretchBltMode, GetTickCount), done on Mono's own handles. Under Mono,
  * Graphics.GetHdc() hands out libgdiplus's GpGraphics and Bitmap.GetHbitmap()
  * a GpBitmap; a memory DC is a small record holding the selected object.
@@ -82,21 +82,31 @@ void *SelectObject(void *hdc, void *obj)
     return old;
 }
 
-int DeleteObject(void *h)
+int DeleteDC(void *hdc)
 {
     memdc **p;
+    pthread_mutex_lock(&lock);
+    p = link_of(hdc);
+    if (!hdc || !*p) {
+        pthread_mutex_unlock(&lock);
+        return 0;
+    }
+    *p = ((memdc *)hdc)->next;
+    pthread_mutex_unlock(&lock);
+    free(hdc);
+    return 1;
+}
+
+/* As in Win32, a DC is no object: DeleteObject refuses it, and DeleteDC frees it */
+int DeleteObject(void *h)
+{
+    int dc;
     if (!h)
         return 0;
     pthread_mutex_lock(&lock);
-    p = link_of(h);
-    if (*p) {
-        *p = ((memdc *)h)->next;
-        pthread_mutex_unlock(&lock);
-        free(h);
-        return 1;
-    }
+    dc = *link_of(h) != NULL;
     pthread_mutex_unlock(&lock);
-    return GdipDisposeImage(h) == 0;
+    return !dc && GdipDisposeImage(h) == 0;
 }
 
 /* The destination is a Graphics whose DC is taken: libgdiplus refuses to draw on it

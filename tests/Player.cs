@@ -20,6 +20,23 @@ namespace PlayerTests
         public const int ClipFrames = 40;
         public readonly Form1 Form = new Form1();
 
+        // 3000 copies of the clip (100 MB): Form1's background count of its frames takes a second or more
+        public static string Big
+        {
+            get
+            {
+                string path = Path.GetFullPath("big.h264");
+                if (!File.Exists(path))
+                    using (var file = File.Create(path))
+                    {
+                        byte[] clip = File.ReadAllBytes(Clip);
+                        for (int i = 0; i < 3000; i++)
+                            file.Write(clip, 0, clip.Length);
+                    }
+                return path;
+            }
+        }
+
         public Player()
         {
             Thread left = Playback;     // a failed test may leave its playback behind

@@ -67,6 +67,17 @@ namespace PlayerTests
                 p.Drop(p.Form, Player.Clip);
                 Assert.True(Player.WaitFor(() => p.Played > 0));
             }
+            // a drop while the last file's frames are still counted: the new file keeps its own total
+            using (var p = new Player())
+            {
+                p.Click("label3");  // slow, so the clip outlasts the big file's count
+                p.Play(Player.Big);
+                Assert.Equal(1, p.Bar.MaxValue);
+                p.Play(Player.Clip);
+                Assert.True(Player.WaitFor(() => p.Counter.EndsWith("/" + Player.ClipFrames)));
+                Assert.False(Player.WaitFor(() => !p.Counter.EndsWith("/" + Player.ClipFrames), 1500), p.Counter);
+                Assert.Equal(Player.ClipFrames, p.Bar.MaxValue);
+            }
         }
 
         [Fact]
@@ -88,6 +99,13 @@ namespace PlayerTests
                 Assert.Equal("0/0", p.Counter);
                 Assert.Equal(0, p.Bar.Value);
                 Assert.True(p.Label("label4").Visible);
+                // the clip's first eight NAL units: the I frame is more than a tenth of the file
+                string shortStream = Path.GetFullPath("short.h264");
+                File.WriteAllBytes(shortStream, Recording.Nals(File.ReadAllBytes(Player.Clip)).Take(8).SelectMany(n => n).ToArray());
+                p.Play(shortStream);
+                Assert.True(p.WaitForEnd());
+                Player.Pump(100);
+                Assert.Equal("0/0", p.Counter);
             }
         }
 
@@ -240,17 +258,51 @@ namespace PlayerTests
                 }
                 Assert.True(jumped && p.Played < 35, p.Counter);
                 Assert.True(p.Bar.Value >= 21);
+                // past the last I frame (31st): no I frame to go on from, playback ends idle
+                bool ended = false;
+                for (int i = 0; i < 3 && !ended; i++)
+                {
+                    p.Seek(0.9);
+                    ended = Player.WaitFor(() => !p.Playing, 1000);
+                }
+                Player.Pump(100);
+                Assert.Equal("0/0", p.Counter);
             }
         }
 
         [Fact]
-        public void J11_SeekInAPlainStream() => SeekJumpsToTheNextIFrame(Player.Clip, Player.ClipFrames);
+        public void J11_SeekInAPlainStream()
+        {
+            SeekJumpsToTheNextIFrame(Player.Clip, Player.ClipFrames);
+            // before the background count ends there is no total to seek by: the click is dropped
+            using (var p = new Player())
+            {
+                p.Play(Player.Big);
+                Assert.True(Player.WaitFor(() => p.Played >= 6));
+                Assert.Equal(1, p.Bar.MaxValue);
+                int at = p.Played;
+                p.Seek(0.02);
+                Assert.False(Player.WaitFor(() => p.Played < at, 500), p.Counter);
+            }
+        }
 
         [Fact]
         public void J11_SeekInAClosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-closed.h264", true), Recording.Records);
 
         [Fact]
-        public void J11_SeekInAnUnclosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-open.h264", false), Player.ClipFrames);
+        public void J11_SeekInAnUnclosedRecording()
+        {
+            SeekJumpsToTheNextIFrame(Recording.Write("seek-open.h264", false), Player.ClipFrames);
+            // a drag while the frames are still counted is dropped: record after record plays on, its time shown
+            using (var p = new Player())
+            {
+                p.Play(Recording.Write("seek-open-long.h264", false, repeat: 3000));
+                Assert.Equal(1, p.Bar.MaxValue);
+                p.Seek(0.5);
+                Assert.True(Player.WaitFor(() => p.Label("label5").Text.StartsWith("0:0:1/") || p.Bar.MaxValue != 1), p.Counter);
+                Assert.Equal(1, p.Bar.MaxValue);
+            }
+        }
 
         [Fact]
         public void J12_RightArrowStepsWhilePaused()
@@ -326,6 +378,16 @@ namespace PlayerTests
                 Assert.True(p.WaitForEnd());
                 Player.Pump(100);
                 Assert.Equal("0/0", p.Counter);
+                // closed while paused: the next file pauses by Space, and full screen still switches
+                p.Play(Player.Clip);
+                p.Click("label6");
+                p.Menu("关闭文件");
+                Assert.True(p.WaitForEnd(2000));
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
+                p.Play(Player.Clip);
+                p.Key(Keys.Space);
+                Assert.True(p.Paused);
             }
             // Abort lands where it lands: Form1's catch blocks log a ThreadAbortException, nothing else may be there
             string logged = File.Exists(log) ? File.ReadAllText(log) : "";
