@@ -101,7 +101,9 @@ namespace WindowsFormsApplication1
                     setimage.Suspend();
                 }
                 catch (Exception)
-                { }
+                {
+                    state_flag = PlayerState.Play;//这一步播到了文件末尾，播放线程已结束，不再是暂停
+                }
 
 
             }

@@ -320,6 +320,10 @@ namespace PlayerTests
                 int stepped = p.Played;
                 Player.Pump(300);
                 Assert.Equal(stepped, p.Played);
+                // stepped on to the file's end, nothing is left paused: full screen still switches
+                Assert.True(Player.WaitFor(() => { p.Key(Keys.Right); return !p.Playing; }));
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
+                Player.Raise(p.Video, "OnDoubleClick", EventArgs.Empty);
             }
         }
 
