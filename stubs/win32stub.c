@@ -87,7 +87,7 @@ int DeleteDC(void *hdc)
     memdc **p;
     pthread_mutex_lock(&lock);
     p = link_of(hdc);
-    if (!hdc || !*p) {
+    if (!*p) {
         pthread_mutex_unlock(&lock);
         return 0;
     }

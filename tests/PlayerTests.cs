@@ -250,21 +250,20 @@ namespace PlayerTests
                 Assert.True(p.Played < 10);
                 // Form1 checks for a seek, then writes its own count into the bar: a click that lands
                 // between the two is overwritten, as a user would see; click again then
-                bool jumped = false;
-                for (int i = 0; i < 3 && !jumped; i++)
+                bool SeekUntil(double share, Func<bool> done)
                 {
-                    p.Seek(0.52);
-                    jumped = Player.WaitFor(() => p.Played >= 21, 1000);
+                    for (int i = 0; i < 3; i++)
+                    {
+                        p.Seek(share);
+                        if (Player.WaitFor(done, 1000))
+                            return true;
+                    }
+                    return false;
                 }
-                Assert.True(jumped && p.Played < 35, p.Counter);
+                Assert.True(SeekUntil(0.52, () => p.Played >= 21) && p.Played < 35, p.Counter);
                 Assert.True(p.Bar.Value >= 21);
                 // past the last I frame (31st): no I frame to go on from, playback ends idle
-                bool ended = false;
-                for (int i = 0; i < 3 && !ended; i++)
-                {
-                    p.Seek(0.9);
-                    ended = Player.WaitFor(() => !p.Playing, 1000);
-                }
+                SeekUntil(0.9, () => !p.Playing);
                 Player.Pump(100);
                 Assert.Equal("0/0", p.Counter);
             }
