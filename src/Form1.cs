@@ -59,7 +59,7 @@ namespace WindowsFormsApplication1
 
         private void SetPosition()
         {
-            pictureBox1.Height = (int)((double)pictureBox1.Width * (9.0 / 16.0));
+            pictureBox1.Height = (int)(pictureBox1.Width * (9.0 / 16.0));
             this.musicBar1.Location = new Point(musicBar1.Location.X, pictureBox1.Location.Y + pictureBox1.Height);
             this.label3.Location = new Point(label3.Location.X, this.musicBar1.Location.Y + this.musicBar1.Height + 3);
             this.label5_5.Location = new Point(label5_5.Location.X, this.musicBar1.Location.Y + this.musicBar1.Height + 3);
@@ -536,7 +536,7 @@ namespace WindowsFormsApplication1
             uint start_position = st_file_header.m_av_map_seek_idx;
             int length = Marshal.SizeOf(st_av_map_sec);
             fs_temp.Seek(start_position, SeekOrigin.Begin);
-            long map_entries = (fs_temp.Length - Math.Min((long)start_position, fs_temp.Length)) / length;
+            long map_entries = (fs_temp.Length - Math.Min(start_position, fs_temp.Length)) / length;
             if (total_frames < 0 || total_frames > map_entries)
                 total_frames = (int)map_entries;
             sdk_ffmpeg.st_fsav_av_map_sector[] VideoMapSector = new sdk_ffmpeg.st_fsav_av_map_sector[total_frames];
@@ -579,7 +579,7 @@ namespace WindowsFormsApplication1
                 int display_time = (int)(second_time - first_time) / 90;
                 double DelayTime = System.DateTime.Now.Subtract(System.DateTime.Parse("1970-1-1")).TotalMilliseconds;
                 DelayTime = DelayTime + display_time - timespan;
-                if (VideoMapSector[index].m_av_size < length || (long)VideoMapSector[index].m_av_size > fs_temp.Length)
+                if (VideoMapSector[index].m_av_size < length || VideoMapSector[index].m_av_size > fs_temp.Length)
                 { }
                 else
                 {
@@ -727,7 +727,7 @@ namespace WindowsFormsApplication1
             if (on_ok == 1)//文件关闭后有总大小
             {
                 int sizeofsec = Marshal.SizeOf(st_av_map_sec);
-                total_frames = (int)((long)av_all_size / sizeofsec);
+                total_frames = (int)(av_all_size / sizeofsec);
                 Marshal.FreeHGlobal(Ptr_mapsector);
                 notstand_map(fs);
                 return 0;
@@ -767,7 +767,6 @@ namespace WindowsFormsApplication1
                     {
                         if (move_flag != 0)
                         {
-                            temp = null;
                             temp = new byte[length + 10];
                             br.Read(temp, 0, length);
                             Marshal.Copy(temp, 0, Ptr_mapsector, length);
@@ -822,7 +821,6 @@ namespace WindowsFormsApplication1
                         {
                             if (subsize < 0 || subsize > fs.Length - fs.Position)
                                 throw new InvalidDataException("帧大小超出文件范围: " + st_av_map_sec.m_av_size);
-                            temp = null;
                             temp = new byte[subsize + 10];
                             br.Read(temp, 0, subsize);
                         }
@@ -938,8 +936,7 @@ namespace WindowsFormsApplication1
         private void DrawImage(int X, int Y)
         {
 
-            Bitmap
-            image = WindowsFormsApplication1.Properties.Resources.bigplay1;
+            Bitmap image = WindowsFormsApplication1.Properties.Resources.bigplay1;
             try
             {
                 //创建Graphics对象
@@ -1030,9 +1027,7 @@ namespace WindowsFormsApplication1
                 {
                     #region 解码1帧
                     sdk_ffmpeg pparser = new sdk_ffmpeg();
-                    sdk_ffmpeg.AVFrame structAVFrame = new sdk_ffmpeg.AVFrame();
-
-                    structAVFrame = (sdk_ffmpeg.AVFrame)Marshal.PtrToStructure(pX264_Decoder_Handle.picture, typeof(sdk_ffmpeg.AVFrame));
+                    sdk_ffmpeg.AVFrame structAVFrame = (sdk_ffmpeg.AVFrame)Marshal.PtrToStructure(pX264_Decoder_Handle.picture, typeof(sdk_ffmpeg.AVFrame));
                     width = structAVFrame.coded_picture_number;//记录帧的数量
                     nWidth = structAVFrame.width;
                     nHeight = structAVFrame.height;
@@ -1053,12 +1048,12 @@ namespace WindowsFormsApplication1
                     IntPtr up = Marshal.AllocHGlobal(nWidth * nHeight * 3 / 2);
                     IntPtr temp_s = up;
                     Marshal.Copy(tempY, 0, up, nWidth * nHeight);
-                    long temp = (long)(IntPtr)up;
+                    long temp = (long)up;
                     temp += nWidth * nHeight;
                     up = (IntPtr)temp;
 
                     Marshal.Copy(tempU, 0, up, nWidth * nHeight / 4);
-                    temp = (long)(IntPtr)up;
+                    temp = (long)up;
                     temp += nWidth * nHeight / 4;
                     up = (IntPtr)temp;
                     Marshal.Copy(tempV, 0, up, nWidth * nHeight / 4);
@@ -1077,10 +1072,9 @@ namespace WindowsFormsApplication1
                         return -2;
                     }
 
-                    int wid = nWidth * 3;
                     GCHandle hObject = GCHandle.Alloc(bufBmp, GCHandleType.Pinned);
-                    IntPtr Scan0 = (IntPtr)hObject.AddrOfPinnedObject();
-                    Bitmap btmp = new Bitmap(nWidth, nHeight, wid, System.Drawing.Imaging.PixelFormat.Format24bppRgb, Scan0);
+                    IntPtr Scan0 = hObject.AddrOfPinnedObject();
+                    Bitmap btmp = new Bitmap(nWidth, nHeight, nWidth * 3, System.Drawing.Imaging.PixelFormat.Format24bppRgb, Scan0);
                     Graphics graphics = null, g = null;
                     IntPtr dc = IntPtr.Zero, dc1 = IntPtr.Zero;
 
@@ -1148,7 +1142,7 @@ namespace WindowsFormsApplication1
                 if (pX264_Decoder_Handle.avpkt.data != IntPtr.Zero)
                 {
                     pX264_Decoder_Handle.avpkt.size -= (uint)pX264_Decoder_Handle.comsumedSize;
-                    long temp = (long)(IntPtr)pX264_Decoder_Handle.avpkt.data;
+                    long temp = (long)pX264_Decoder_Handle.avpkt.data;
                     temp += pX264_Decoder_Handle.comsumedSize;
                     pX264_Decoder_Handle.avpkt.data = (IntPtr)temp;
                     Marshal.StructureToPtr(pX264_Decoder_Handle.avpkt, pPkt, false);
@@ -1442,7 +1436,7 @@ namespace WindowsFormsApplication1
                 IntPtr TempDC1 = NativeMethods.CreateCompatibleDC(dc);
                 IntPtr Bmp1 = Bmp.GetHbitmap();
                 IntPtr oldBmp = NativeMethods.SelectObject(TempDC1, Bmp1);
-                int mm = NativeMethods.StretchBlt(dc1, 0, 0, pictureBox1.Width, pictureBox1.Height, TempDC1, 0, 0, Bmp.Width, Bmp.Height, 0xCC0020);
+                NativeMethods.StretchBlt(dc1, 0, 0, pictureBox1.Width, pictureBox1.Height, TempDC1, 0, 0, Bmp.Width, Bmp.Height, 0xCC0020);
                 NativeMethods.SelectObject(TempDC, oldBmp1);
                 NativeMethods.SelectObject(TempDC1, oldBmp);
                 NativeMethods.DeleteDC(TempDC);
