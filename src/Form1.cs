@@ -29,7 +29,7 @@ namespace WindowsFormsApplication1
         private Point mouseOff;
         private bool leftFlag;
         private Size maxsize;
-        private Point music;
+        private Point bar_location;
         int total_frames = 0;
         private int time_flag = 1;//关闭定时器标志
         private static Thread setimage = null;//开启主线程
@@ -269,7 +269,7 @@ namespace WindowsFormsApplication1
         #region 文件解析
         //查找h264文件中帧的数量要用到的字符串查找函数
         //大概率0x00 0x00 0x00 0x01 后紧跟 1：p帧 5：I帧
-        public void IndexOf(byte[] s, byte[] pattern, ref int count)
+        public void CountFrames(byte[] s, byte[] pattern, ref int count)
         {
             int len = s.Length;
             int patternLen = pattern.Length;
@@ -309,7 +309,7 @@ namespace WindowsFormsApplication1
                     WriteLog(ex);
                     return;
                 }
-                this.IndexOf(temp, pattern, ref total_frames);
+                this.CountFrames(temp, pattern, ref total_frames);
                 len = len - ReadChunkSize;
                 Thread.Sleep(100);
             }
@@ -325,7 +325,7 @@ namespace WindowsFormsApplication1
                     WriteLog(ex);
                     return;
                 }
-                this.IndexOf(temp, pattern, ref total_frames);
+                this.CountFrames(temp, pattern, ref total_frames);
             }
             br.Close();
             fs_count.Close();
@@ -342,15 +342,15 @@ namespace WindowsFormsApplication1
         //开启线程，打开h264文件，用setimage事件
         private void setImage()
         {
-            byte[] tem_h264 = new byte[8];
+            byte[] file_head = new byte[8];
             BinaryReader br = new BinaryReader(fs);
-            br.Read(tem_h264, 0, 4);
-            if (tem_h264[0] == 0x78 && tem_h264[1] == 0x56 && tem_h264[2] == 0x34 && tem_h264[3] == 0x12)
+            br.Read(file_head, 0, 4);
+            if (file_head[0] == 0x78 && file_head[1] == 0x56 && file_head[2] == 0x34 && file_head[3] == 0x12)
             {
                 fs.Seek(-4, SeekOrigin.Current);
                 notstandard_h264(fs);
             }
-            else if(tem_h264[0] == 0x00 && tem_h264[1] == 0x00 && tem_h264[2] == 0x00 && tem_h264[3] == 0x01)
+            else if(file_head[0] == 0x00 && file_head[1] == 0x00 && file_head[2] == 0x00 && file_head[3] == 0x01)
             {
                 fs.Seek(-4, SeekOrigin.Current);
                 musicBar1.MaxValue = 1;
@@ -370,7 +370,7 @@ namespace WindowsFormsApplication1
         public int standard_h264(FileStream fs)
         {
             int k = 0;
-            byte[] y = new byte[fs.Length / 10];
+            byte[] nal = new byte[fs.Length / 10];
             BinaryReader br = new BinaryReader(fs);
             Int64 X264_Decoder_Handle = sdk_ffmpeg.X264Decoder_Init();
             int nWidth = 0;
@@ -384,26 +384,26 @@ namespace WindowsFormsApplication1
             // 开始播放
             while (fs.Position + 4 < fs.Length)
             {
-                if (k + 4 > y.Length)//一帧比文件的十分之一还大时加大缓冲
-                    Array.Resize(ref y, y.Length * 2 + 4);
-                y[k] = br.ReadByte();
+                if (k + 4 > nal.Length)//一帧比文件的十分之一还大时加大缓冲
+                    Array.Resize(ref nal, nal.Length * 2 + 4);
+                nal[k] = br.ReadByte();
                 //整个文件后半段全是0，加判断不读
-                if (y[k] == 0&&k>4)
+                if (nal[k] == 0&&k>4)
                 {
-                    if ((y[++k] = br.ReadByte()) == 0)
+                    if ((nal[++k] = br.ReadByte()) == 0)
                     {
-                        if ((y[++k] = br.ReadByte()) == 0)
+                        if ((nal[++k] = br.ReadByte()) == 0)
                         {
-                            if ((y[++k] = br.ReadByte()) == 1)//找到一个下一帧的起始位置
+                            if ((nal[++k] = br.ReadByte()) == 1)//找到一个下一帧的起始位置
                             {
                                 k = k - 4;
                                 fs.Seek(-4, SeekOrigin.Current);
                                 IntPtr pDataIn = Marshal.AllocHGlobal(k + 1);
-                                Marshal.Copy(y, 0, pDataIn, k + 1);
+                                Marshal.Copy(nal, 0, pDataIn, k + 1);
                                 Stopwatch watch = new Stopwatch();
                                 watch.Start();
-                                int sub_size = X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)k + 1, ref nWidth, ref nHeight);
-                                if (sub_size > 0)
+                                int frame_number = X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)k + 1, ref nWidth, ref nHeight);
+                                if (frame_number > 0)
                                 {
                                     all_frames++;
                                     watch.Stop();
@@ -591,22 +591,22 @@ namespace WindowsFormsApplication1
                     IntPtr pDataIn = Marshal.AllocHGlobal((int)VideoMapSector[index].m_av_size);
                     Marshal.Copy(temp, 0, pDataIn, subsize);
                     //取出当前帧的时间
-                    int nWidth2 = 0;
-                    int nHeight2 = 0;
-                    ulong Total_time = (VideoMapSector[index].m_av_time_stamp - st_file_header.m_start_timestp);
-                    Total_time = Total_time / 1000;
-                    int sec_m1 = (int)(Total_time % 60);
-                    int min1 = (int)(Total_time / 60);
-                    int hour1 = min1 / 60;
-                    min1 = min1 - hour1 * 60;
-                    if (min1 < 0)
-                        min1 = 0;
-                    string str_totalTime1 = hour1 + ":" + min1 + ":" + sec_m1;
+                    int nWidth = 0;
+                    int nHeight = 0;
+                    ulong play_time = (VideoMapSector[index].m_av_time_stamp - st_file_header.m_start_timestp);
+                    play_time = play_time / 1000;
+                    int play_sec = (int)(play_time % 60);
+                    int play_min = (int)(play_time / 60);
+                    int play_hour = play_min / 60;
+                    play_min = play_min - play_hour * 60;
+                    if (play_min < 0)
+                        play_min = 0;
+                    string str_playTime = play_hour + ":" + play_min + ":" + play_sec;
                     try
                     {
                         InvokeOnUiThread(delegate
                         {
-                            label5.Text = str_totalTime1 + "/" + str_totalTime;
+                            label5.Text = str_playTime + "/" + str_totalTime;
                             if (screen_flag == 0)
                                 label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
                             else
@@ -618,9 +618,9 @@ namespace WindowsFormsApplication1
                         WriteLog(ex);
                     }
 
-                    int sub_size = X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)subsize, ref nWidth2, ref nHeight2);
+                    int frame_number = X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)subsize, ref nWidth, ref nHeight);
                     
-                    if (sub_size < 0 || display_time <= 0)
+                    if (frame_number < 0 || display_time <= 0)
                     {
                         Marshal.FreeHGlobal(pDataIn);
                     }
@@ -744,11 +744,11 @@ namespace WindowsFormsApplication1
                 if (min < 0)
                     min = 0;
                 Int64 X264_Decoder_Handle = sdk_ffmpeg.X264Decoder_Init();
-                int nWidth1 = 0;
-                int nHeight1 = 0;
+                int nWidth = 0;
+                int nHeight = 0;
                 int all_frames = 0;
                 string str_totalTime = hour+":"+min+":"+sec_m;
-                int temp_flag = 0;
+                int end_flag = 0;
                 total_frames = 0;
                 total_frames_flag = 0;
                 musicBar1.MaxValue = 1;
@@ -778,23 +778,23 @@ namespace WindowsFormsApplication1
                         WriteLog(ex);
                         break;
                     }
-                    if (temp_flag == 0 && move_flag != 0)
+                    if (end_flag == 0 && move_flag != 0)
                     {
                         //显示时间
-                        ulong Total_time = (st_av_map_sec.m_av_time_stamp - st_file_header.m_start_timestp);
-                        Total_time = Total_time / 1000;
-                        int sec_m1 = (int)(Total_time % 60);
-                        int min1 = (int)(Total_time / 60);
-                        int hour1 = min1 / 60;
-                        min1 = min1 - hour1 * 60;
-                        if (min1 < 0)
-                            min1 = 0;
-                        string str_totalTime1 = hour1 + ":" + min1 + ":" + sec_m1;
+                        ulong play_time = (st_av_map_sec.m_av_time_stamp - st_file_header.m_start_timestp);
+                        play_time = play_time / 1000;
+                        int play_sec = (int)(play_time % 60);
+                        int play_min = (int)(play_time / 60);
+                        int play_hour = play_min / 60;
+                        play_min = play_min - play_hour * 60;
+                        if (play_min < 0)
+                            play_min = 0;
+                        string str_playTime = play_hour + ":" + play_min + ":" + play_sec;
                         try
                         {
                             InvokeOnUiThread(delegate
                             {
-                                label5.Text = str_totalTime1 + "/" + str_totalTime;
+                                label5.Text = str_playTime + "/" + str_totalTime;
                                 if (screen_flag == 0)
                                     label5.Location = new Point(this.Width - label5.Width, label5.Location.Y);
                                 else
@@ -805,9 +805,9 @@ namespace WindowsFormsApplication1
                         {
                             WriteLog(ex);
                         }
-                        if (total_time == Total_time)
+                        if (total_time == play_time)
                         {
-                            temp_flag = 1;
+                            end_flag = 1;
                             break;
                         }
                     }
@@ -831,7 +831,7 @@ namespace WindowsFormsApplication1
                         }
                         IntPtr pDataIn = Marshal.AllocHGlobal(subsize);
                         Marshal.Copy(temp, 0, pDataIn, subsize);
-                        if (X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)subsize, ref nWidth1, ref nHeight1) > 0)
+                        if (X264Decoder_Decode(X264_Decoder_Handle, pDataIn, (uint)subsize, ref nWidth, ref nHeight) > 0)
                         {
                             all_frames++;
                             watch.Stop();
@@ -869,8 +869,8 @@ namespace WindowsFormsApplication1
                                     if (br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 0 && br.ReadByte() == 1)
                                     {
                                         all_frames++;
-                                        byte temp223 = br.ReadByte();
-                                        if ((temp223 & 0x01f) == 0x05)
+                                        byte nal_header = br.ReadByte();
+                                        if ((nal_header & 0x01f) == 0x05)
                                             break;
                                     }
                                     fs.Position = before;
@@ -1002,7 +1002,7 @@ namespace WindowsFormsApplication1
             pX264_Decoder_Handle.avpkt.size = nSize;
             IntPtr pPkt = Marshal.AllocHGlobal(Marshal.SizeOf(pX264_Decoder_Handle.avpkt));
             Marshal.StructureToPtr(pX264_Decoder_Handle.avpkt, pPkt, false);
-            int width = 0;
+            int frame_number = 0;
             while (pX264_Decoder_Handle.avpkt.size > 0)
             {
                 try
@@ -1028,7 +1028,7 @@ namespace WindowsFormsApplication1
                     #region 解码1帧
                     sdk_ffmpeg pparser = new sdk_ffmpeg();
                     sdk_ffmpeg.AVFrame structAVFrame = (sdk_ffmpeg.AVFrame)Marshal.PtrToStructure(pX264_Decoder_Handle.picture, typeof(sdk_ffmpeg.AVFrame));
-                    width = structAVFrame.coded_picture_number;//记录帧的数量
+                    frame_number = structAVFrame.coded_picture_number;//记录帧的数量
                     nWidth = structAVFrame.width;
                     nHeight = structAVFrame.height;
                     if (nWidth <= 0 || nHeight <= 0)
@@ -1151,7 +1151,7 @@ namespace WindowsFormsApplication1
             }
             Marshal.FreeHGlobal(pPkt);
             GC.Collect();
-            return width;
+            return frame_number;
 
 
         }
@@ -1303,7 +1303,7 @@ namespace WindowsFormsApplication1
             }
             if (screen_flag == 1)
             {
-                music = musicBar1.Location;
+                bar_location = musicBar1.Location;
                 this.MaximumSize = maxsize;
                 this.WindowState = FormWindowState.Maximized;
                 if (setimage != null && setimage.IsAlive)
@@ -1336,7 +1336,7 @@ namespace WindowsFormsApplication1
 
                 musicBar1.PlayButton.Location = new Point(musicBar1.PlayButton.Location.X, (musicBar1.Height - musicBar1.PlayButton.Height) / 2);
 
-                musicBar1.Location = music;
+                musicBar1.Location = bar_location;
 
                 if (setimage != null && setimage.IsAlive)
                 {

@@ -130,9 +130,9 @@ namespace WindowsFormsApplication1
             {
                 got_picture = 1;
                 //FFmpeg 5 的 H.264 解码器不再填 coded_picture_number（旧版从 0 起逐帧编号），用解码器已输出的帧数补上
-                int number = (int)Marshal.OffsetOf(typeof(AVFrame), "coded_picture_number");
-                if (Marshal.ReadInt32(picture, number) == 0)
-                    Marshal.WriteInt32(picture, number, Marshal.ReadInt32(c, AVCodecContext_frame_number) - 1);
+                int numberOffset = (int)Marshal.OffsetOf(typeof(AVFrame), "coded_picture_number");
+                if (Marshal.ReadInt32(picture, numberOffset) == 0)
+                    Marshal.WriteInt32(picture, numberOffset, Marshal.ReadInt32(c, AVCodecContext_frame_number) - 1);
             }
             else if (ret != AVERROR_EAGAIN && ret != AVERROR_EOF)
                 return ret;
