@@ -16,7 +16,7 @@ namespace PlayerTests
         static bool Showing(Image image, string resource) => Player.ColourOf(image) == Player.ResourceColour(resource);
 
         [Fact]
-        public void J1_StartShowsTheIdleWindow()
+        public void StartShowsTheIdleWindow()
         {
             using (var p = new Player())
             {
@@ -32,7 +32,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J2_OpenByMenuListsH264AndPlaysTheChosenFile()
+        public void OpenByMenuListsH264AndPlaysTheChosenFile()
         {
             using (var p = new Player())
             {
@@ -60,7 +60,7 @@ namespace PlayerTests
             parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         [Fact]
-        public void J3_DroppingOnTheWindowPlaysTheFile()
+        public void DroppingOnTheWindowPlaysTheFile()
         {
             using (var p = new Player())
             {
@@ -81,7 +81,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J4_PlainStreamIsDecodedDrawnCountedAndEndsIdle()
+        public void PlainStreamIsDecodedDrawnCountedAndEndsIdle()
         {
             using (var p = new Player())
             {
@@ -110,7 +110,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J5_ClosedRecordingPlaysByItsMapWithTheRecordingsTime()
+        public void ClosedRecordingPlaysByItsMapWithTheRecordingsTime()
         {
             using (var p = new Player())
             {
@@ -124,7 +124,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J6_UnclosedRecordingPlaysRecordByRecord()
+        public void UnclosedRecordingPlaysRecordByRecord()
         {
             using (var p = new Player())
             {
@@ -136,7 +136,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J7_OtherFormatShowsTheMessageAndPlaysNothing()
+        public void OtherFormatShowsTheMessageAndPlaysNothing()
         {
             string path = Path.GetFullPath("wrong.h264");
             File.WriteAllBytes(path, new byte[] { 0x47, 0x40, 0, 0x10, 1, 2, 3, 4, 5, 6, 7, 8 });
@@ -157,7 +157,7 @@ namespace PlayerTests
                 .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(c))) + string.Concat(All(c).Select(x => x.Text));
 
         [Fact]
-        public void J8_PauseAndResumeByButtonSpaceVideoClickAndMenu()
+        public void PauseAndResumeByButtonSpaceVideoClickAndMenu()
         {
             using (var p = new Player())
             {
@@ -192,7 +192,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J9_FastPlaysWithoutPacing()
+        public void FastPlaysWithoutPacing()
         {
             // paced, this recording takes 40 x 500 ms; a frame's own work (here up to 60 ms at times)
             // can outlast the plain stream's 50 ms pacing, so that one can't show the difference
@@ -222,7 +222,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J10_SlowStretchesThePacing()
+        public void SlowStretchesThePacing()
         {
             long slow = PlayTime(p =>
             {
@@ -270,7 +270,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J11_SeekInAPlainStream()
+        public void SeekInAPlainStream()
         {
             SeekJumpsToTheNextIFrame(Player.Clip, Player.ClipFrames);
             // before the background count ends there is no total to seek by: the click is dropped
@@ -286,10 +286,10 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J11_SeekInAClosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-closed.h264", true), Recording.Records);
+        public void SeekInAClosedRecording() => SeekJumpsToTheNextIFrame(Recording.Write("seek-closed.h264", true), Recording.Records);
 
         [Fact]
-        public void J11_SeekInAnUnclosedRecording()
+        public void SeekInAnUnclosedRecording()
         {
             SeekJumpsToTheNextIFrame(Recording.Write("seek-open.h264", false), Player.ClipFrames);
             // a drag while the frames are still counted is dropped: record after record plays on, its time shown
@@ -304,7 +304,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J12_RightArrowStepsWhilePaused()
+        public void RightArrowStepsWhilePaused()
         {
             using (var p = new Player())
             {
@@ -327,7 +327,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J13_DoubleClickTogglesFullScreen()
+        public void DoubleClickTogglesFullScreen()
         {
             using (var p = new Player())
             {
@@ -345,7 +345,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J14_CloseFileResetsAndPaintsTheBackground()
+        public void CloseFileResetsAndPaintsTheBackground()
         {
             string log = Path.Combine(Directory.GetCurrentDirectory(), "ErrorDialog.txt");
             File.Delete(log);
@@ -398,7 +398,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J15_AboutOpensTheAboutWindow()
+        public void AboutOpensTheAboutWindow()
         {
             using (var p = new Player())
             {
@@ -410,7 +410,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J16_WindowBoxesHoverAndDrag()
+        public void WindowBoxesHoverAndDrag()
         {
             using (var p = new Player())
             {
@@ -444,7 +444,7 @@ namespace PlayerTests
         }
 
         [Fact]
-        public void J17_RecordRunningPastTheEndIsLoggedAndStopsPlayback()
+        public void RecordRunningPastTheEndIsLoggedAndStopsPlayback()
         {
             string log = Path.Combine(Directory.GetCurrentDirectory(), "ErrorDialog.txt");
             File.Delete(log);
